@@ -28,7 +28,7 @@ namespace UndoRedoFramework.ObjectModel
         /// <returns></returns>
         protected abstract TActionData UndoAction(TUndoActionData undoData);
 
-        internal UndoableActionBase(String name = "", IUndoRedoContext context = null, bool canMerge = false)
+        protected UndoableActionBase(String name = "", IUndoRedoContext context = null, bool canMerge = false)
         {
             Context = context;
             if (Context == null)
