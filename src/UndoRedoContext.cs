@@ -239,7 +239,8 @@ namespace UndoRedoFramework
             // before the undo- and redo data is copied to the stacks
             EndAction(action, (redoData == null));
 
-            if (redoData != null && UndoStack.Count > 0)
+            // A nested item leaves the stack with its master, even if its own undo was cancelled
+            if ((redoData != null || nestingLevel > 1) && UndoStack.Count > 0)
             {
                 UndoStack.Pop();
                 if(nestingLevel == 1)

@@ -68,16 +68,33 @@ namespace UndoRedoFramework.Tests
         {
             private readonly SetAction m_inner;
 
-            public MirrorAction(Dictionary<string, int> store, IUndoRedoContext context)
+            public MirrorAction(Dictionary<string, int> store, IUndoRedoContext context, SetAction inner = null)
                 : base(store, context, "Mirror")
             {
-                m_inner = new SetAction(store, context, "Inner");
+                m_inner = inner ?? new SetAction(store, context, "Inner");
             }
 
             protected override Edit DoAction(Edit data)
             {
                 Run(Context, m_inner, new Edit(data.Key + "'", data.Value));
                 return Set(data);
+            }
+        }
+
+        /// <summary>Cancels its first undo by returning null.</summary>
+        public class CancelFirstUndoAction : SetAction
+        {
+            public int Undone;
+
+            public CancelFirstUndoAction(Dictionary<string, int> store, IUndoRedoContext context)
+                : base(store, context, "Inner")
+            {
+            }
+
+            protected override Edit UndoAction(Edit data)
+            {
+                Undone++;
+                return Undone == 1 ? null : Set(data);
             }
         }
 
@@ -126,6 +143,13 @@ namespace UndoRedoFramework.Tests
 
             m_context.Undo();
             Assert.Equal(0, m_store["x'"]);
+            Assert.False(m_context.CanUndo);
+
+            // A nested action whose undo is cancelled leaves the stack with its master, undone once
+            CancelFirstUndoAction inner = new CancelFirstUndoAction(m_store, m_context);
+            Run(m_context, new MirrorAction(m_store, m_context, inner), new Edit("y", 1));
+            m_context.Undo();
+            Assert.Equal(1, inner.Undone);
             Assert.False(m_context.CanUndo);
         }
 
